@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BeauData;
+using Robo.Data;
 
 namespace Robo
 {
