@@ -277,8 +277,10 @@ namespace Robo
                         //read the cloud file
                         byte[] fileBuffer = new byte[nReadLength];
 
-                        // Reads the whole file into a buffer sized from GetFileNameAndSize.
-                        SteamRemoteStorage.FileRead(tempFileName, fileBuffer, nReadLength);
+                        // Reads the whole file into a buffer sized from GetFileNameAndSize; a
+                        // failed or short read skips the file and keeps the local copy.
+                        if (SteamRemoteStorage.FileRead(tempFileName, fileBuffer, nReadLength) != nReadLength)
+                            throw new IOException("Short read: " + tempFileName);
 
                         //if file exists in directory, check if we need to override if the cloud
                         //has a more updated file
