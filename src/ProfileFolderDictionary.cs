@@ -84,7 +84,7 @@ namespace Robo
 
             // Profile folders can live under Documents and under persistentDataPath, so every move
             // is done for both roots.
-            string appdataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments).Replace('\\', '/') + IOUtil.k_DocumentsDirectory + "/";
+            string documentsPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments).Replace('\\', '/') + IOUtil.k_DocumentsDirectory + "/";
             string localDataPath = UnityEngine.Application.persistentDataPath + "/";
 
             // On the first run the current display name is claimed without looking at the disk.
@@ -100,13 +100,13 @@ namespace Robo
                 {
                     // Renames only when neither root already has a folder with the new name, so no
                     // existing folder is overwritten.
-                    if(!(System.IO.Directory.Exists(localDataPath + newFolderName) || System.IO.Directory.Exists(appdataPath + newFolderName)))
+                    if(!(System.IO.Directory.Exists(localDataPath + newFolderName) || System.IO.Directory.Exists(documentsPath + newFolderName)))
                     {
                         if (System.IO.Directory.Exists(localDataPath + oldFolderName) && !System.IO.Directory.Exists(localDataPath + newFolderName))
                             System.IO.Directory.Move(localDataPath + oldFolderName, localDataPath + newFolderName);
 
-                        if (System.IO.Directory.Exists(appdataPath + oldFolderName) && !System.IO.Directory.Exists(appdataPath + newFolderName))
-                            System.IO.Directory.Move(appdataPath + oldFolderName, appdataPath + newFolderName);
+                        if (System.IO.Directory.Exists(documentsPath + oldFolderName) && !System.IO.Directory.Exists(documentsPath + newFolderName))
+                            System.IO.Directory.Move(documentsPath + oldFolderName, documentsPath + newFolderName);
 
                         m_folderNameDict[inID] = newFolderName;
                     }
@@ -135,16 +135,16 @@ namespace Robo
                         if (System.IO.Directory.Exists(localDataPath + newFolderName) && !System.IO.Directory.Exists(localDataPath + newFolderName + "-" + otherID))
                             System.IO.Directory.Move(localDataPath + newFolderName, localDataPath + newFolderName + "-" + otherID);
 
-                        if (System.IO.Directory.Exists(appdataPath + newFolderName) && !System.IO.Directory.Exists(appdataPath + newFolderName + "-" + otherID))
-                            System.IO.Directory.Move(appdataPath + newFolderName, appdataPath + newFolderName + "-" + otherID);
+                        if (System.IO.Directory.Exists(documentsPath + newFolderName) && !System.IO.Directory.Exists(documentsPath + newFolderName + "-" + otherID))
+                            System.IO.Directory.Move(documentsPath + newFolderName, documentsPath + newFolderName + "-" + otherID);
 
                         // This account's old folder moves to "name-inID", so two accounts named
                         // "Ann" end up as "Ann-42" and "Ann-77".
                         if (System.IO.Directory.Exists(localDataPath + oldFolderName) && !System.IO.Directory.Exists(localDataPath + newFolderName + "-" + inID))
                             System.IO.Directory.Move(localDataPath + oldFolderName, localDataPath + newFolderName + "-" + inID);
 
-                        if (System.IO.Directory.Exists(appdataPath + oldFolderName) && !System.IO.Directory.Exists(appdataPath + newFolderName + "-" + inID))
-                            System.IO.Directory.Move(appdataPath + oldFolderName, appdataPath + newFolderName + "-" + inID);
+                        if (System.IO.Directory.Exists(documentsPath + oldFolderName) && !System.IO.Directory.Exists(documentsPath + newFolderName + "-" + inID))
+                            System.IO.Directory.Move(documentsPath + oldFolderName, documentsPath + newFolderName + "-" + inID);
 
                         // Both entries are updated together so neither id still points at the
                         // unsuffixed name.
@@ -156,7 +156,7 @@ namespace Robo
             else
             {
                 // A new account whose name is free on disk takes it directly.
-                if(!(System.IO.Directory.Exists(localDataPath + newFolderName) || System.IO.Directory.Exists(appdataPath + newFolderName)))
+                if(!(System.IO.Directory.Exists(localDataPath + newFolderName) || System.IO.Directory.Exists(documentsPath + newFolderName)))
                 {
                     m_folderNameDict[inID] = newFolderName;
                     return;
@@ -182,8 +182,8 @@ namespace Robo
                 if (System.IO.Directory.Exists(localDataPath + newFolderName) && !System.IO.Directory.Exists(localDataPath + newFolderName + "-" + otherID))
                     System.IO.Directory.Move(localDataPath + newFolderName, localDataPath + newFolderName + "-" + otherID);
 
-                if (System.IO.Directory.Exists(appdataPath + newFolderName) && !System.IO.Directory.Exists(appdataPath + newFolderName + "-" + otherID))
-                    System.IO.Directory.Move(appdataPath + newFolderName, appdataPath + newFolderName + "-" + otherID);
+                if (System.IO.Directory.Exists(documentsPath + newFolderName) && !System.IO.Directory.Exists(documentsPath + newFolderName + "-" + otherID))
+                    System.IO.Directory.Move(documentsPath + newFolderName, documentsPath + newFolderName + "-" + otherID);
 
                 // Nothing creates the "name-inID" folder here; it only becomes the name that
                 // GetFolderNameFromID returns.
